@@ -1,10 +1,5 @@
 using UnityEngine;
 
-enum eCAMERA_STATE
-{
-	PLAY, SHOOT, SCORE
-};
-
 /// <summary>
 /// Follows the character with one of three framings chosen by the static m_eCameraState; all motion
 /// is scaled by CGameManager.m_fTimeScale so pauses and slow motion freeze or slow the camera too.

@@ -93,28 +93,28 @@ class CHitUIManager : MonoBehaviour {
 		uiScale.ScaleChange( new Vector2(183, 183), new Vector2(45,45), 1.0f);
 		uiColor.FadeOut(1.0f);
 		if(m_SoundManager!=null)
-			m_SoundManager.GetComponent<CSoundManager>().PlaySound((int)Define.SOUND_COUNT, 0, 0, 1);
+			m_SoundManager.GetComponent<CSoundManager>().PlaySound(Define.SOUND_COUNT, 0, 0, 1);
 		yield return new WaitForSeconds(1.0f);
 
 		m_HitUI.guiTexture.texture = m_texCount[1];
 		uiScale.ScaleChange( new Vector2(183, 183), new Vector2(45,45), 1.0f);
 		uiColor.FadeOut(1.0f);
 		if(m_SoundManager!=null)
-			m_SoundManager.GetComponent<CSoundManager>().PlaySound((int)Define.SOUND_COUNT, 0, 0, 1);
+			m_SoundManager.GetComponent<CSoundManager>().PlaySound(Define.SOUND_COUNT, 0, 0, 1);
 		yield return new WaitForSeconds(1.0f);
 
 		m_HitUI.guiTexture.texture = m_texCount[2];
 		uiScale.ScaleChange( new Vector2(183, 183), new Vector2(45,45), 1.0f);
 		uiColor.FadeOut(1.0f);
 		if(m_SoundManager!=null)
-			m_SoundManager.GetComponent<CSoundManager>().PlaySound((int)Define.SOUND_COUNT, 0, 0, 1);
+			m_SoundManager.GetComponent<CSoundManager>().PlaySound(Define.SOUND_COUNT, 0, 0, 1);
 		yield return new WaitForSeconds(1.0f);
 
 		m_HitUI.guiTexture.texture = m_texCount[3];
 		uiScale.ScaleChange( new Vector2(253, 159), new Vector2(63,40), 1.0f);
 		uiColor.FadeOut(1.0f);
 		if(m_SoundManager!=null)
-			m_SoundManager.GetComponent<CSoundManager>().PlaySound((int)Define.SOUND_COUNT_END, 0, 0, 1);
+			m_SoundManager.GetComponent<CSoundManager>().PlaySound(Define.SOUND_COUNT_END, 0, 0, 1);
 		// Play begins as the last image appears, without waiting for its fade.
 		CGameManager.m_eGameState = eGAME_STATE.PLAY;
 

@@ -1,15 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum ePUCK_STATE
-{
-    READY,
-    PASS_TO_PLAYER,
-    PREV_SHOOT,
-    SHOOT,
-    MOVE,
-};
-
 class CPuckContoroller : MonoBehaviour
 {
 	//-------------------------------------------------------------------------

@@ -103,10 +103,3 @@ public enum eRANKING_STATE
 	COUNTRY,
 	WORLD,
 }
-
-public enum TEXTURE_STATE
-{
-	normal	= 0,
-	hover,
-	armed,
-}
