@@ -110,7 +110,7 @@ static class Program
 		EngineHost.RunFrame();
 		for (int i = 1; i <= frames; ++i)
 		{
-			EngineHost.SetPointer(Vector2.zero + from + (to - from) * ((float)i / frames), true);
+			EngineHost.SetPointer(from + (to - from) * ((float)i / frames), true);
 			EngineHost.RunFrame();
 		}
 		EngineHost.SetPointer(to, false);
