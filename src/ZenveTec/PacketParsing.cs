@@ -420,12 +420,12 @@ namespace ZenveTec
 
                 CMsgData msg1 = new CMsgData();
                 msg1.Message = "MyRank_Country";
-                msg1.Data.Add(data);
+                msg1.Data.Add(data2);
                 CMsgRouter.MessageEnqueue(msg1);
 
                 CMsgData msg2 = new CMsgData();
                 msg2.Message = "MyRank_World";
-                msg2.Data.Add(data2);
+                msg2.Data.Add(data);
                 CMsgRouter.MessageEnqueue(msg2);
             }
         }
