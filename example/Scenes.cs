@@ -8,6 +8,7 @@ static partial class Scenes
 		EngineHost.RegisterScene("LodingScene", LodingScene);
 		EngineHost.RegisterScene("TitleScene", TitleScene);
 		EngineHost.RegisterScene("HowToScene", HowToScene);
+		EngineHost.RegisterScene("RankingScene", RankingScene);
 	}
 
 	static void LodingScene()
