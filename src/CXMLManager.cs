@@ -69,9 +69,9 @@ internal class CXMLManager
 
                 nodeList[n].ParentNode.InsertBefore(nodeData, nodeList[n]);
 
-                if (nodeList.Count >= 100)
+                if (nodeList.Count > 100)
                 {
-                    nodeList[n].ParentNode.RemoveChild(nodeList[99]);
+                    nodeList[n].ParentNode.RemoveChild(nodeList[100]);
 
                 }
                 break;
