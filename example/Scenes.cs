@@ -9,6 +9,7 @@ static partial class Scenes
 		EngineHost.RegisterScene("TitleScene", TitleScene);
 		EngineHost.RegisterScene("HowToScene", HowToScene);
 		EngineHost.RegisterScene("RankingScene", RankingScene);
+		EngineHost.RegisterScene("ResultScene", ResultScene);
 	}
 
 	static void LodingScene()
