@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -37,15 +35,11 @@ public class ResultTests
 		return string.Concat(row.GetComponentsInChildren<GUITexture>(true).Select(t => t.texture.name.Substring(4)));
 	}
 
-	/// <summary>The rank server stand-in on the game's ports; another checkout's tests may hold them a few seconds.</summary>
 	static RankServer.Server StartServer()
 	{
-		for (int i = 0; ; ++i)
-		{
-			RankServer.Server server = new RankServer.Server(8000, 8001, 8002);
-			try { server.Start(); return server; }
-			catch (SocketException) when (i < 100) { server.Dispose(); Thread.Sleep(200); }
-		}
+		RankServer.Server server = new RankServer.Server(8000, 8001, 8002);
+		server.Start();
+		return server;
 	}
 
 	static int Kept(int score) { return CXMLManager.GetSaveDataList().Cast<CSaveData>().Count(d => d.m_nScore == score); }
@@ -122,12 +116,6 @@ public class ResultTests
 	public void Save_NoServer_ShowsTheFailureForTwoSecondsAndWritesOneLocalRecord()
 	{
 		Play.ToTitle(null, "localhost");
-		// A loopback port nobody listens on, so no rank server started elsewhere answers.
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		for (int i = 0; i < NetManager.m_nPort.Length; ++i) NetManager.m_nPort[i] = port;
 		OpenResult(1, 1, 1, 1, 1, 777, 2);
 		for (int attempt = 0; attempt < 2; ++attempt)
 		{
