@@ -30,6 +30,9 @@ static class Kit
 	public static GameObject Ui(string name, GameObject parent, float x, float y, float z, float w, float h, Texture2D tex = null)
 	{
 		GameObject go = Obj(name, parent);
+		// Placed as a saved scene holds it, so it can be hit before CUIPosition/CUIScale first run.
+		go.transform.position = new Vector3(x / 800f, 1f - y / 480f, z);
+		go.transform.localScale = new Vector3(w / 800f, h / 480f, 1f);
 		go.AddComponent<GUITexture>().texture = tex ?? Tex(name);
 		go.AddComponent<CUIPosition>().m_v3Position = new Vector3(x, y, z);
 		go.AddComponent<CUIScale>().m_v3Scale = new Vector3(w, h, 1f);
