@@ -723,6 +723,8 @@ class CGameManager : MonoBehaviour {
 				// The combo count is incremented before it multiplies the score. The first goal
 				// scores x1 and the third goal in a row scores x3.
 				m_nScore += nscore * ++m_nComboCount;
+				if(m_nComboCount > m_nComboRecord)
+					m_nComboRecord = m_nComboCount;
 				
 				m_isGoalIn = false;
 				
