@@ -51,7 +51,7 @@ class CPuckContoroller : MonoBehaviour
 			// Whichever in-flight state the puck is in, when the countdown runs out the score is
 			// worked out and the puck goes back to READY; a bounce off the keeper or goal sets it
 			// to 1 second.
-			m_fResetTime -= Time.deltaTime * CGameManager.m_fGameSpeed;
+			m_fResetTime -= Time.deltaTime * CGameManager.m_fTimeScale;
 			if (0.0f > m_fResetTime)
 			{
                 m_GameManager.SendMessage("CalcScore");
