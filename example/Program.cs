@@ -71,6 +71,7 @@ static class Program
 			case "drag":
 				Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), w.Length > 5 ? int.Parse(w[5]) : 10);
 				break;
+			case "seed": UnityEngine.Random.seed = int.Parse(w[1]); break;
 			case "type": EngineHost.Type(string.Join(" ", w, 1, w.Length - 1)); break;
 			case "screen": Console.Write(Screen()); break;
 			case "where":

@@ -7,6 +7,7 @@ static partial class Scenes
 	{
 		EngineHost.RegisterScene("LodingScene", LodingScene);
 		EngineHost.RegisterScene("TitleScene", TitleScene);
+		EngineHost.RegisterScene("GameScene", GameScene);
 	}
 
 	static void LodingScene()
