@@ -10,6 +10,7 @@ static partial class Scenes
 		EngineHost.RegisterScene("HowToScene", HowToScene);
 		EngineHost.RegisterScene("RankingScene", RankingScene);
 		EngineHost.RegisterScene("ResultScene", ResultScene);
+		EngineHost.RegisterScene("GameScene", GameScene);
 	}
 
 	static void LodingScene()
