@@ -57,6 +57,14 @@ static class Kit
 		return label;
 	}
 
+	/// <summary>The camera, the InputManager (no stick, no game manager) and the UISet root of a menu scene.</summary>
+	public static GameObject MenuScene()
+	{
+		Obj("Main Camera").AddComponent<Camera>();
+		Obj("InputManager").AddComponent<CInputManager>();
+		return Obj("UISet");
+	}
+
 	/// <summary>Deactivates a subtree that starts hidden.</summary>
 	public static GameObject Hidden(GameObject go)
 	{

@@ -4,9 +4,7 @@ static partial class Scenes
 {
 	static void HowToScene()
 	{
-		Kit.Obj("Main Camera").AddComponent<Camera>();
-		Kit.Obj("InputManager").AddComponent<CInputManager>();
-		GameObject ui = Kit.Obj("UISet");
+		GameObject ui = Kit.MenuScene();
 
 		GameObject[] backs = new GameObject[4], pages = new GameObject[4];
 		Texture2D page = Kit.Tex("page"), pageNull = Kit.Tex("page_null");

@@ -4,9 +4,7 @@ static partial class Scenes
 {
 	static void RankingScene()
 	{
-		Kit.Obj("Main Camera").AddComponent<Camera>();
-		Kit.Obj("InputManager").AddComponent<CInputManager>();
-		GameObject ui = Kit.Obj("UISet");
+		GameObject ui = Kit.MenuScene();
 
 		Kit.Ui("BackGround", ui, 400, 240, 0, 800, 480, Kit.Tex("ranking_bg"));
 		GameObject list = Kit.Obj("RankList", ui);

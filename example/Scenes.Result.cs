@@ -5,9 +5,7 @@ static partial class Scenes
 {
 	static void ResultScene()
 	{
-		Kit.Obj("Main Camera").AddComponent<Camera>();
-		Kit.Obj("InputManager").AddComponent<CInputManager>();
-		GameObject ui = Kit.Obj("UISet");
+		GameObject ui = Kit.MenuScene();
 		CResultUIManager rm = ui.AddComponent<CResultUIManager>();
 		rm.m_Skin = new GUISkin();
 		rm.m_Skin.name = "result_skin";

@@ -51,9 +51,7 @@ static partial class Scenes
 
 	static void TitleScene()
 	{
-		Kit.Obj("Main Camera").AddComponent<Camera>();
-		Kit.Obj("InputManager").AddComponent<CInputManager>();
-		GameObject ui = Kit.Obj("UISet");
+		GameObject ui = Kit.MenuScene();
 		GameObject title = Kit.Obj("TitleUI", ui);
 
 		Kit.Ui("BackGround", title, 400, 240, 0, 800, 480, Kit.Tex("title_bg")).AddComponent<CUIColor>();
