@@ -6,7 +6,6 @@ static partial class Scenes
 	static void GameScene()
 	{
 		GameObject camera = Kit.Obj("Main Camera");
-		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 12.5f, -25.5f);
 		camera.AddComponent<Camera>();
 		GameObject manager = Kit.Obj("GameManager");

@@ -131,7 +131,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool playOnAwake;
 		public float time;
 
 		bool m_Playing;
@@ -152,11 +151,6 @@ namespace UnityEngine
 		public void Stop() { m_Playing = false; time = 0f; m_Delay = 0f; }
 		public void Pause() { m_Playing = false; }
 
-		internal override void EngineAwake()
-		{
-			if (playOnAwake) Play();
-		}
-
 		internal override void EngineTick(float dt)
 		{
 			if (!m_Playing) return;
@@ -170,7 +164,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Loop = 2, ClampForever = 8 }
 
 	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
@@ -199,7 +193,7 @@ namespace UnityEngine
 		public float length { get { return clip.length; } }
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable
+	public sealed class Animation : Behaviour
 	{
 		List<AnimationState> m_States = new List<AnimationState>();
 
@@ -235,8 +229,6 @@ namespace UnityEngine
 
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
-		public IEnumerator GetEnumerator() { return m_States.GetEnumerator(); }
-
 		internal override void EngineAwake()
 		{
 			if (playAutomatically && clip != null && this[clip.name] != null)
@@ -253,7 +245,7 @@ namespace UnityEngine
 			{
 				if (!s.m_Playing) continue;
 				s.time += dt * s.speed;
-				if (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong)
+				if (s.wrapMode == WrapMode.Loop)
 				{
 					if (s.length > 0f) { while (s.time > s.length) s.time -= s.length; while (s.time < 0f) s.time += s.length; }
 				}
@@ -282,7 +274,6 @@ namespace UnityEngine
 	public sealed class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public bool useGravity = true;
 	}
 
 	public class Collider : Component

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static string SceneName { get { return Runtime.s_SceneName; } }
 		public static bool QuitRequested { get { return Runtime.s_QuitRequested; } }
 		public static int ErrorCount { get { return Runtime.s_ErrorCount; } }
-		public static int FrameCount { get { return Runtime.s_Frame; } }
 
 		/// <summary>Every live scene object in creation order.</summary>
 		public static IEnumerable<GameObject> Objects { get { return Runtime.s_Objects.ToArray(); } }

@@ -23,10 +23,8 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name; }
 
-		public static Object Instantiate(Object original) { return Runtime.Instantiate(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Runtime.Instantiate(original, position, rotation); }
-		public static void Destroy(Object obj) { Runtime.Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { Runtime.Destroy(obj); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Runtime.Instantiate((GameObject)original, position, rotation); }
+		public static void DestroyImmediate(Object obj) { Runtime.Destroy((GameObject)obj); }
 		public static void DontDestroyOnLoad(Object target) { Runtime.DontDestroyOnLoad(target); }
 	}
 
@@ -37,8 +35,6 @@ namespace UnityEngine
 		internal bool m_Kept;
 		internal readonly bool m_IsAsset;
 		Transform m_Transform;
-
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
@@ -144,7 +140,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		/// <summary>Unity 3: the active flag of the component's game object.</summary>
 		public bool active { get { return m_GameObject.active; } set { m_GameObject.active = value; } }

@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static string loadedLevelName { get { return Runtime.s_SceneName; } }
 
 		/// <summary>The load happens at the end of the frame; progress is 0 until then and exactly 1 after.</summary>
 		public static AsyncOperation LoadLevelAsync(string levelName) { return Runtime.RequestLoad(levelName); }

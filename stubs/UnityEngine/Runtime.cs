@@ -30,7 +30,6 @@ namespace UnityEngine
 	public sealed class AsyncOperation : YieldInstruction
 	{
 		public float progress { get; internal set; }
-		public bool isDone { get { return progress >= 1f; } }
 	}
 
 	internal static class Runtime
@@ -105,15 +104,8 @@ namespace UnityEngine
 			root.gameObject.m_Kept = true;
 		}
 
-		internal static void Destroy(Object obj)
+		internal static void Destroy(GameObject go)
 		{
-			GameObject go = obj as GameObject;
-			if (go == null)
-			{
-				if (obj is Component) { ((Component)obj).m_Destroyed = true; s_Components.Remove((Component)obj); ((Component)obj).gameObject.m_Components.Remove((Component)obj); }
-				else if (obj != null) obj.m_Destroyed = true;
-				return;
-			}
 			foreach (Transform child in go.transform.m_Children.ToArray()) Destroy(child.gameObject);
 			if (go.transform.m_Parent != null) go.transform.m_Parent.m_Children.Remove(go.transform);
 			foreach (Component c in go.m_Components)
@@ -126,17 +118,16 @@ namespace UnityEngine
 			go.m_Destroyed = true;
 		}
 
-		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(GameObject source, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			GameObject clone = CloneTree(source, null, map);
 			foreach (Component c in new List<Component>(MapComponents(map)))
 			{
 				if (c is MonoBehaviour) Remap(c, map);
 			}
-			if (position.HasValue) clone.transform.position = position.Value;
-			if (rotation.HasValue) clone.transform.rotation = rotation.Value;
+			clone.transform.position = position;
+			clone.transform.rotation = rotation;
 			foreach (Component c in MapComponents(map))
 			{
 				s_Components.Add(c);
@@ -145,7 +136,7 @@ namespace UnityEngine
 			{
 				if (c.m_GameObject.m_Active) Awake(c);
 			}
-			return original is Component ? (Object)map[original] : clone;
+			return clone;
 		}
 
 		static IEnumerable<Component> MapComponents(Dictionary<object, object> map)
@@ -164,7 +155,6 @@ namespace UnityEngine
 			go = new GameObject(source.m_IsAsset ? source.name + "(Clone)" : source.name);
 			s_CreatingAsset = asset;
 			go.m_Active = source.m_Active;
-			go.tag = source.tag;
 			go.m_Components.Clear();
 			map[source] = go;
 			foreach (Component c in source.m_Components)
@@ -209,8 +199,6 @@ namespace UnityEngine
 			s_Methods[key] = found;
 			return found;
 		}
-
-		internal static bool Has(MonoBehaviour b, string name) { return FindLifecycle(b.GetType(), name) != null; }
 
 		/// <summary>Calls a parameterless method; an IEnumerator result runs as a coroutine.</summary>
 		internal static void Call(MonoBehaviour b, string name)
