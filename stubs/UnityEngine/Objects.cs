@@ -243,14 +243,5 @@ namespace UnityEngine
 		{
 			localRotation = localRotation * Quaternion.Euler(eulerAngles);
 		}
-
-		internal override Component CloneComponent()
-		{
-			Transform t = new Transform();
-			t.localPosition = localPosition;
-			t.localRotation = localRotation;
-			t.localScale = localScale;
-			return t;
-		}
 	}
 }

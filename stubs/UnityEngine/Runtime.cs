@@ -121,44 +121,38 @@ namespace UnityEngine
 		internal static Object Instantiate(GameObject source, Vector3 position, Quaternion rotation)
 		{
 			Dictionary<object, object> map = new Dictionary<object, object>();
-			GameObject clone = CloneTree(source, null, map);
-			foreach (Component c in new List<Component>(MapComponents(map)))
+			List<Component> copies = new List<Component>();
+			GameObject clone = CloneTree(source, null, map, copies);
+			foreach (Component c in copies)
 			{
 				if (c is MonoBehaviour) Remap(c, map);
 			}
 			clone.transform.position = position;
 			clone.transform.rotation = rotation;
-			foreach (Component c in MapComponents(map))
-			{
-				s_Components.Add(c);
-			}
-			foreach (Component c in MapComponents(map))
+			s_Components.AddRange(copies);
+			foreach (Component c in copies)
 			{
 				if (c.m_GameObject.m_Active) Awake(c);
 			}
 			return clone;
 		}
 
-		static IEnumerable<Component> MapComponents(Dictionary<object, object> map)
+		/// <summary>Copies the object and its children; the copy's own Transform takes the source's local values.</summary>
+		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<object, object> map, List<Component> copies)
 		{
-			foreach (object v in map.Values)
-			{
-				if (v is Component) yield return (Component)v;
-			}
-		}
-
-		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<object, object> map)
-		{
-			GameObject go;
 			bool asset = s_CreatingAsset;
 			s_CreatingAsset = false;
-			go = new GameObject(source.m_IsAsset ? source.name + "(Clone)" : source.name);
+			GameObject go = new GameObject(source.m_IsAsset ? source.name + "(Clone)" : source.name);
 			s_CreatingAsset = asset;
 			go.m_Active = source.m_Active;
-			go.m_Components.Clear();
+			go.transform.localPosition = source.transform.localPosition;
+			go.transform.localRotation = source.transform.localRotation;
+			go.transform.localScale = source.transform.localScale;
 			map[source] = go;
+			map[source.transform] = go.transform;
 			foreach (Component c in source.m_Components)
 			{
+				if (c is Transform) continue;
 				Component copy = c.CloneComponent();
 				copy.m_GameObject = go;
 				copy.m_Awoken = false;
@@ -166,9 +160,10 @@ namespace UnityEngine
 				copy.m_Destroyed = false;
 				go.m_Components.Add(copy);
 				map[c] = copy;
+				copies.Add(copy);
 			}
 			if (parent != null) { go.transform.m_Parent = parent; parent.m_Children.Add(go.transform); }
-			foreach (Transform child in source.transform.m_Children) CloneTree(child.gameObject, go.transform, map);
+			foreach (Transform child in source.transform.m_Children) CloneTree(child.gameObject, go.transform, map, copies);
 			return go;
 		}
 
@@ -379,16 +374,16 @@ namespace UnityEngine
 			{
 				s_Building = false;
 			}
-			foreach (Component c in s_Components.GetRange(first, s_Components.Count - first).ToArray())
+			foreach (Component c in s_Components.GetRange(first, s_Components.Count - first))
 			{
 				if (c.m_GameObject.m_Active) Awake(c);
 			}
 			if (op != null) op.progress = 1f;
 		}
 
-		static List<Behaviour> LiveBehaviours()
+		static List<MonoBehaviour> LiveBehaviours()
 		{
-			List<Behaviour> list = new List<Behaviour>();
+			List<MonoBehaviour> list = new List<MonoBehaviour>();
 			foreach (Component c in s_Components)
 			{
 				MonoBehaviour b = c as MonoBehaviour;
@@ -397,7 +392,7 @@ namespace UnityEngine
 			return list;
 		}
 
-		static bool Runs(Behaviour b) { return !b.m_Destroyed && b.m_GameObject.m_Active && b.enabled && b.m_Awoken; }
+		static bool Runs(MonoBehaviour b) { return !b.m_Destroyed && b.m_GameObject.m_Active && b.enabled && b.m_Awoken; }
 
 		static void StartIfNeeded(MonoBehaviour b)
 		{
