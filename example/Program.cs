@@ -71,7 +71,7 @@ static class Program
 			case "drag":
 				Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4])), w.Length > 5 ? int.Parse(w[5]) : 10);
 				break;
-			case "type": EngineHost.Type(string.Join(" ", w, 1, w.Length - 1)); break;
+			case "type": EngineHost.Type(string.Join(" ", w, 1, w.Length - 1).Replace("\\b", "\b")); break;
 			case "screen": Console.Write(Screen()); break;
 			case "where":
 				for (int i = 1; i < w.Length; ++i)
@@ -117,7 +117,7 @@ static class Program
 		EngineHost.RunFrames(2);
 	}
 
-	/// <summary>The scene's name, every active GUIText and GUITexture, and the sounds playing.</summary>
+	/// <summary>The scene's name, every active GUIText and GUITexture not faded out (alpha 0), and the sounds playing.</summary>
 	public static string Screen()
 	{
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -128,7 +128,7 @@ static class Program
 			GUIText text = go.guiText;
 			if (text != null && text.enabled) sb.AppendLine("  text " + go.name + ": " + text.text);
 			GUITexture tex = go.guiTexture;
-			if (tex != null && tex.enabled) sb.AppendLine("  texture " + go.name + ": " + (tex.texture != null ? tex.texture.name : "-"));
+			if (tex != null && tex.enabled && tex.color.a > 0f) sb.AppendLine("  texture " + go.name + ": " + (tex.texture != null ? tex.texture.name : "-"));
 			AudioSource source = go.GetComponent<AudioSource>();
 			if (source != null && source.isPlaying) sb.AppendLine("  sound " + source.clip.name + (source.volume > 0f ? "" : " (muted)"));
 		}

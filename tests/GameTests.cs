@@ -53,6 +53,7 @@ public class GameTests
 		{
 			seen.Add(Play.Find<CGoalieAnimation>("Goalie").m_szAnimationName);
 			foreach (GameObject go in EngineHost.Objects) if (go.name.EndsWith("(Clone)")) seen.Add(go.name);
+			foreach (string line in Play.Screen().Split('\n')) if (line.Contains("texture Hit:") || line.Contains("texture GoalIn:")) seen.Add(line.Trim());
 			return done;
 		};
 		Until(() => Step == ePLAY_STATE.WAIT_PASS);
@@ -107,10 +108,13 @@ public class GameTests
 		// A drag up on the stick skates toward the goal; the knob follows the finger.
 		Program.Drag(new Vector2(100, 100), new Vector2(100, 150), 10);
 		Assert.True(Obj("Character").transform.position.z > 0.2f);
+		Assert.DoesNotContain("texture Hit:", Play.Screen());
 
 		float gauge = Gauge.m_fTargetGauge;
 		HashSet<string> seen = Shot();
 		Assert.Equal("hit_PERFECT", Tex(HitImage));
+		Assert.Contains("texture Hit: hit_PERFECT", seen);
+		Assert.Contains("texture GoalIn: goal_GOALIN", seen);
 		Assert.Contains(seen, s => s.StartsWith("DEFENCE_"));
 		Assert.Contains("ShootEffect(Clone)", seen);
 		Assert.Contains("PuckTargetEnd(Clone)", seen);

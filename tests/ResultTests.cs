@@ -83,9 +83,10 @@ public class ResultTests
 		using (RankServer.Server server = StartServer())
 		{
 			string data = Play.ToTitle(null, "localhost", paced: true);
+			CXMLManager.SaveData(Record("AnnLee1234", 100));
 			OpenResult(10, 5, 2, 1, 4, 4321, 3);
 			Play.Press("Escape");
-			EngineHost.Type("A B");
+			EngineHost.Type(new string('\b', 12) + "A B");
 			Play.Frames(1);
 			EngineHost.Type("CDEFGHIJKLMNOP");
 			Play.Frames(1);

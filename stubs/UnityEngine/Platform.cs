@@ -149,12 +149,17 @@ namespace UnityEngine
 		public static Matrix4x4 matrix;
 		public static int depth;
 
-		/// <summary>Returns the text plus what was typed this frame, cut to the maximum length.</summary>
+		/// <summary>Applies what was typed this frame in order ('\b' removes the last character), cut to the maximum length.</summary>
 		public static string TextArea(Rect position, string text, int maxLength, GUIStyle style)
 		{
 			s_TypedUsed = true;
-			string result = text + s_Typed;
-			return result.Length > maxLength ? result.Substring(0, maxLength) : result;
+			System.Text.StringBuilder result = new System.Text.StringBuilder(text);
+			foreach (char c in s_Typed)
+			{
+				if (c != '\b') result.Append(c);
+				else if (result.Length > 0) result.Length -= 1;
+			}
+			return result.Length > maxLength ? result.ToString(0, maxLength) : result.ToString();
 		}
 
 		internal static void EndFrame()
