@@ -63,9 +63,13 @@ class CCharacterAnimation : MonoBehaviour
 		animation.CrossFade(szName, fBlendTime);
 	}
 
+	/// <summary>
+	/// A clamped clip keeps playing on its last frame, so it counts as playing only until its end.
+	/// </summary>
 	public	bool	IsPlaying()
 	{
-		return animation.isPlaying;
+		return animation.isPlaying && (animation[m_szAnimationName].wrapMode == WrapMode.Loop ||
+			animation[m_szAnimationName].time < animation[m_szAnimationName].length);
 	}
 
 	public	float	GetCurAniTime()

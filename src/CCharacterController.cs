@@ -67,7 +67,8 @@ class CCharacterController : MonoBehaviour
 		{
 			m_v3TargetDir = Vector3.zero;
 			m_isMove = false;
-			m_szState = "BreakState";
+			// A wind-up or shot under way is kept; only the move stops.
+			if (m_szState != "ReadyShootState" && m_szState != "ShootState") m_szState = "BreakState";
 		}
 	}
 
@@ -78,8 +79,8 @@ class CCharacterController : MonoBehaviour
 		m_szState = "ReadyShootState";
 
 		m_v3PrevDir = transform.forward;
-		// The backhand flag is cleared here, so a ready shot always uses the slap animations.
-		m_isBackShoot = false;
+		// The backhand flag picks the backhand animations for this wind-up and its shot.
+		m_isBackShoot = isBackShoot;
 
 		// Restarts the state loop so the running state is cut off mid-frame and the wind-up starts
 		// at once.
@@ -347,8 +348,7 @@ class CCharacterController : MonoBehaviour
 			if (Vector3.Angle(transform.forward, v3Goal) > 10.0f)
 			{
 				float fDir = Vector3.Cross(transform.forward, v3Goal).y > 0 ?  1.0f : -1.0f;
-				// This turn uses unscaled deltaTime, unlike the movement beside it.
-				transform.Rotate(new Vector3(0.0f, Define.CHARACTER_ROTATION_SPEED * fDir * Time.deltaTime, 0.0f));
+				transform.Rotate(new Vector3(0.0f, Define.CHARACTER_ROTATION_SPEED * fDir * fDeltaTime, 0.0f));
 
 				float fDir2 = Vector3.Cross(transform.forward, v3Goal).y > 0 ?  1.0f : -1.0f;
 
@@ -392,7 +392,7 @@ class CCharacterController : MonoBehaviour
 			if (Vector3.Angle(transform.forward, v3Goal) > 10.0f)
 			{
 				float fDir = Vector3.Cross(transform.forward, v3Goal).y > 0 ?  1.0f : -1.0f;
-				transform.Rotate(new Vector3(0.0f, Define.CHARACTER_ROTATION_SPEED * fDir * Time.deltaTime, 0.0f));
+				transform.Rotate(new Vector3(0.0f, Define.CHARACTER_ROTATION_SPEED * fDir * fDeltaTime, 0.0f));
 
 				float fDir2 = Vector3.Cross(transform.forward, v3Goal).y > 0 ?  1.0f : -1.0f;
 

@@ -67,10 +67,12 @@ class CControllerUI : MonoBehaviour
         {
             // Mouse y counts up from the bottom, so it is flipped to top-down. The center is in
             // 800x480 layout units scaled to the screen: x 100 on a 1600-wide screen becomes 200.
+            // The pixel offset is then scaled back to layout units, the knob's own units.
             Vector3 v3Temp = new Vector3(Input.mousePosition.x, (Screen.height - Input.mousePosition.y), m_v3CenterPosition.z);
             Vector3 v3CenterT = new Vector3( ( m_v3CenterPosition.x * Screen.width / 800f ), ( m_v3CenterPosition.y * Screen.height / 480f ), m_v3CenterPosition.z );
 
             Vector3 v3Dir = v3Temp - v3CenterT;
+            v3Dir = new Vector3( v3Dir.x * 800f / Screen.width, v3Dir.y * 480f / Screen.height, 0f );
 
             float fMag = v3Dir.magnitude;
 
@@ -101,7 +103,7 @@ class CControllerUI : MonoBehaviour
 
         m_isKeyboardControll = true;
 
-        Vector3 v3Dir = new Vector3( v2Dir.x, v2Dir.y, m_v3CenterPosition.z );
+        Vector3 v3Dir = new Vector3( v2Dir.x, v2Dir.y, 0f );
 
         float fMag = v3Dir.magnitude;
 

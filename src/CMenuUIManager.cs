@@ -80,10 +80,11 @@ internal class CMenuUIManager : MonoBehaviour {
 		CUIPosition[] arrBT = GetComponentsInChildren<CUIPosition>( true );
 		foreach( CUIPosition gui in arrBT )
 		{
-			// A button away from its base position is still sliding, so the loop stops there and
-			// leaves the remaining buttons where they are.
+			// A button away from its base position is still sliding, so the pause is refused: the
+			// state goes back and the buttons are left where they are.
 			if( gui.GetBasePosition() != gui.m_v3Position )
 			{
+				CGameManager.m_eGameState = CGameManager.m_ePrevGameState;
 				return;
 			}
 			
@@ -119,9 +120,11 @@ internal class CMenuUIManager : MonoBehaviour {
 		foreach( CUIPosition gui in arrBT )
 		{
 			// Resume expects each button to sit at base plus m_v3MoveOffSet. The check compares
-			// the full Vector3, z included.
+			// the full Vector3, z included. A button still sliding in refuses the resume, and the
+			// game stays paused.
 			if( gui.GetBasePosition() != gui.m_v3Position - m_v3MoveOffSet )
 			{
+				CGameManager.m_eGameState = eGAME_STATE.PAUSE;
 				return;
 			}
 			

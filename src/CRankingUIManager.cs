@@ -587,6 +587,10 @@ internal class CRankingUIManager : MonoBehaviour
 			for(int i=nCount; i<20; ++i)
 				SetRanking(m_RankText[i], null, i+1);
 			
+			// The previous category's own rank is hidden first.
+			m_MyRankText.SetActiveRecursively(false);
+			m_MyRankImage.SetActiveRecursively(false);
+			
 			if(m_MyRank_Country != null && m_MyRank_Country.m_nRank != 0){
 				m_MyRankText.SetActiveRecursively(true);
 				m_MyRankImage.SetActiveRecursively(true);
@@ -680,7 +684,11 @@ internal class CRankingUIManager : MonoBehaviour
 						SetRanking(m_RankText[i], null, i+1);
 
 					// After the list arrives, this loop checks at most once, after half a second,
-					// whether the own rank has come in. The list is shown either way.
+					// whether the own rank has come in. The list is shown either way, and the
+					// previous category's own rank is hidden until then.
+					m_MyRankText.SetActiveRecursively(false);
+					m_MyRankImage.SetActiveRecursively(false);
+					
 					while(fTime < 15.0f){
 						yield return new WaitForSeconds(0.5f);
 					
@@ -740,6 +748,10 @@ internal class CRankingUIManager : MonoBehaviour
 			
 			for(int i=nCount; i<20; ++i)
 				SetRanking(m_RankText[i], null, i+1);
+			
+			// The previous category's own rank is hidden first.
+			m_MyRankText.SetActiveRecursively(false);
+			m_MyRankImage.SetActiveRecursively(false);
 			
 			if(m_MyRank_World != null && m_MyRank_World.m_nRank != 0){
 				m_MyRankText.SetActiveRecursively(true);
@@ -831,6 +843,10 @@ internal class CRankingUIManager : MonoBehaviour
 					for(int i=nCount; i<20; ++i)
 						SetRanking(m_RankText[i], null, i+1);
 
+					// The previous category's own rank is hidden until this one's comes in.
+					m_MyRankText.SetActiveRecursively(false);
+					m_MyRankImage.SetActiveRecursively(false);
+					
 					while(fTime < 15.0f){
 						yield return new WaitForSeconds(0.5f);
 					

@@ -108,7 +108,7 @@ class CResultUIManager : MonoBehaviour
 		// The 800x480 scale lets every Rect in this OnGUI be written in a fixed 800x480 layout
 		// that stretches to the real screen.
 		GUI.skin		= m_Skin;
-		GUI.matrix		= Matrix4x4.TRS(Vector3.one,
+		GUI.matrix		= Matrix4x4.TRS(Vector3.zero,
 										Quaternion.identity,
 										new Vector3(Screen.width / 800.0f, Screen.height / 480.0f, 1.0f));
 		GUI.depth		= 0;
@@ -128,9 +128,9 @@ class CResultUIManager : MonoBehaviour
 
 	void	AcceptButton()
 	{
-		// Ignored while the name popup is already up or a scene load is in progress, so a repeated
-		// Escape or tap cannot reopen it mid-transition.
-		if (m_PopUp.active == true || CLodingUIManager.m_LodingProcess != null)	{ return; }
+		// Ignored while the name popup is already up, a save is under way behind the blind or a
+		// scene load is in progress, so a repeated Escape or tap cannot reopen it mid-transition.
+		if (m_PopUp.active == true || m_Blind.active == true || CLodingUIManager.m_LodingProcess != null)	{ return; }
 
 		m_isShowPopUp = true;
 
@@ -205,7 +205,7 @@ class CResultUIManager : MonoBehaviour
 			}
 
 			float	fTime = 0.0f;
-			// Polls login every half second for up to 15 seconds of accumulated frame time.
+			// Polls login every half second for up to 15 seconds, counting each wait and its frame.
 			while (fTime < 15.0f)
 			{
 				fTime += Time.deltaTime;
@@ -237,6 +237,7 @@ class CResultUIManager : MonoBehaviour
 				}
 
 				yield return new WaitForSeconds(0.5f);
+				fTime += 0.5f;
 			}
 
 			if (fTime > 15.0f)

@@ -194,8 +194,8 @@ class CSoundManager : MonoBehaviour
 
         foreach (AudioSource source in sources)
         {
-            // Stops only the first source holding this clip.
-            if ( source.clip == m_vecSound[ bSound ] )
+            // Stops only the first looping source holding this clip.
+            if ( source.clip == m_vecSound[ bSound ] && source.loop )
             {
                 if ( source.isPlaying )
                 {

@@ -80,7 +80,7 @@ internal class CUIBase : MonoBehaviour, System.IComparable
         CUIPosition myPos = gameObject.GetComponent<CUIPosition>();
         CUIPosition pCompPos = pCompObj.gameObject.GetComponent<CUIPosition>();
 
-        return myPos.m_v3Position.z <= pCompPos.m_v3Position.z ? 1 : -1;
+        return pCompPos.m_v3Position.z.CompareTo(myPos.m_v3Position.z);
     }
 
     void Awake()

@@ -342,7 +342,9 @@ internal class CXMLManager
 
         m_isLoaded = true;
 
-        return string.Empty;
+        // A file that cannot be read is made anew and read back.
+        CreateXML();
+        return LoadXmlFromEncryptFile(key);
     }
 
     private static void CreateXML()

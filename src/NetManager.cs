@@ -125,6 +125,10 @@ public class NetManager : MonoBehaviour
         }
         else
         {
+            if (m_socket != null)
+            {
+                m_socket.Close();
+            }
             m_socket = null;
             m_isConnect = false;
         }
@@ -196,6 +200,13 @@ public class NetManager : MonoBehaviour
 			SocketPacket theSockId = (SocketPacket)asyn.AsyncState ;
 
             int ret = theSockId.thisSocket.EndReceive(asyn);
+
+            // Zero bytes means the server closed the connection.
+            if (ret == 0)
+            {
+                Disconnect();
+                return;
+            }
 
             m_dwRead += (uint)ret;
 
@@ -297,7 +308,7 @@ public class NetManager : MonoBehaviour
 
         //Create Random
         UnityEngine.Random.seed = Environment.TickCount & Int32.MaxValue;        
-        byte bFirst = (byte)UnityEngine.Random.Range(0, Define.MAX_SERVER_NUM - 1);
+        byte bFirst = (byte)UnityEngine.Random.Range(0, Define.MAX_SERVER_NUM);
         byte bConnect = bFirst;
         
         for (int i = 0; i < Define.MAX_SERVER_NUM; ++i)

@@ -137,6 +137,24 @@ public class GameTests
 		Play.Frames(30);
 		Assert.False(Active("ComboUI"));
 		Assert.Equal(500, CGameManager.m_nScore);
+
+		// An arrow key puts the knob at full reach. A wind-up turns toward the goal, holds its turn while paused and
+		// outlasts the stick's release; the shot ends back in idle.
+		Until(() => Step == ePLAY_STATE.WAIT_PASS);
+		CCharacterController character = Play.Find<CCharacterController>("Character");
+		EngineHost.SetKey(KeyCode.RightArrow, true);
+		Play.Frames(20);
+		Assert.Equal(new Vector3(150, 380, 4), Play.Find<CUIPosition>("Controller").m_v3Position);
+		EngineHost.SetKey(KeyCode.D, true);
+		Play.Press("Escape");
+		Vector3 facing = character.transform.forward;
+		Play.Frames(15);
+		Assert.True(Vector3.Angle(facing, character.transform.forward) < 0.1f);
+		Assert.Equal("ReadyShootState", character.m_szState);
+		EngineHost.SetKey(KeyCode.RightArrow, false);
+		Play.Click("BT_PauseDummy");
+		EngineHost.SetKey(KeyCode.D, false);
+		Until(() => character.m_szState == "IdleState", 200);
 		Assert.Equal(0, EngineHost.ErrorCount);
 	}
 
@@ -248,6 +266,24 @@ public class GameTests
 		Assert.Equal("pause", Tex("BT_Pause"));
 		Assert.False(Active("PauseBlind"));
 		Assert.NotEqual(held, puck.position);
+
+		// A pause asked for while the buttons slide back is refused and play goes on; a resume asked for while they
+		// slide in is refused and the pause holds.
+		Play.Press("Escape");
+		Play.Frames(15);
+		Play.Click("BT_PauseDummy");
+		Play.Press("Escape");
+		Assert.Equal(eGAME_STATE.PLAY, State);
+		Play.Frames(15);
+		Play.Press("Escape");
+		Play.Click("BT_PauseDummy");
+		Assert.Equal(eGAME_STATE.PAUSE, State);
+		Assert.True(Active("PauseBlind"));
+		Play.Frames(15);
+		Play.Click("BT_PauseDummy");
+		Play.Frames(15);
+		Assert.Equal(eGAME_STATE.PLAY, State);
+		Assert.False(Active("PauseBlind"));
 	}
 
 	[Fact]

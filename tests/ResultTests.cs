@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -92,11 +94,16 @@ public class ResultTests
 			Play.Frames(1);
 			Play.Click("BT_Save");
 			Assert.True(GameObject.Find("Blind").active);
+			Play.Press("Escape");
+			Assert.Null(GameObject.Find("PopUp"));
 			for (int i = 0; i < 250 && EngineHost.SceneName != "TitleScene"; ++i) Play.Frames(1);
 			Assert.Equal("TitleScene", EngineHost.SceneName);
 			Assert.Equal(0, EngineHost.ErrorCount);
 			for (int i = 0; i < 50 && server.Records.Count == 0; ++i) Thread.Sleep(20);
-			NetManager._ServerDisconnect();
+			// The server closing the connection ends it on this side too.
+			server.Dispose();
+			for (int i = 0; i < 50 && NetManager.m_isConnect; ++i) Thread.Sleep(20);
+			Assert.False(NetManager.m_isConnect);
 
 			RankServer.Record online = Assert.Single(server.Records);
 			Assert.Equal("ABCDEFGHIJKL", online.Name);
@@ -131,6 +138,18 @@ public class ResultTests
 			Assert.Null(GameObject.Find("PopUp2"));
 			Assert.Equal("ResultScene", EngineHost.SceneName);
 		}
+
+		// A server that takes the connection but never confirms the login: the failure shows after 15 s of polls.
+		TcpListener silent = new TcpListener(Dns.GetHostEntry("localhost").AddressList[0], 8000);
+		silent.Start();
+		try
+		{
+			Play.Press("Escape");
+			Play.Click("BT_Save");
+			Play.Seconds(17f);
+			Assert.Contains("text Text: Server connection failed", Play.Screen());
+		}
+		finally { silent.Stop(); NetManager._ServerDisconnect(); }
 		Assert.Equal(1, Kept(777));
 		Assert.Equal(21, CXMLManager.GetSaveDataList().Count);
 	}

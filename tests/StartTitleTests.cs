@@ -53,6 +53,12 @@ public class StartTitleTests
 		Assert.False(Play.Find<CSoundManager>("SoundManager").m_isBGM_On);
 		Assert.Equal(0f, Play.Find<AudioSource>("BGM").volume);
 		Assert.Equal(1f, Play.Find<AudioSource>("Sound_0").volume);
+
+		// A save file that cannot be read is made anew at the next start.
+		File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+		Play.ToTitle(data);
+		Assert.Equal("TitleScene", EngineHost.SceneName);
+		Assert.Equal(20, CXMLManager.GetSaveDataList().Count);
 	}
 
 	[Fact]

@@ -249,7 +249,8 @@ namespace UnityEngine
 				{
 					if (s.length > 0f) { while (s.time > s.length) s.time -= s.length; while (s.time < 0f) s.time += s.length; }
 				}
-				else if (s.time > s.length || s.time < 0f)
+				// ClampForever holds the last frame and keeps playing, its time running on past the end.
+				else if (s.wrapMode != WrapMode.ClampForever && (s.time > s.length || s.time < 0f))
 				{
 					s.time = s.time < 0f ? 0f : s.length;
 					s.m_Playing = false;
