@@ -68,8 +68,8 @@ class CCharacterAnimation : MonoBehaviour
 	/// </summary>
 	public	bool	IsPlaying()
 	{
-		return animation.isPlaying && (animation[m_szAnimationName].wrapMode == WrapMode.Loop ||
-			animation[m_szAnimationName].time < animation[m_szAnimationName].length);
+		AnimationState state = animation[m_szAnimationName];
+		return animation.isPlaying && (state.wrapMode == WrapMode.Loop || state.time < state.length);
 	}
 
 	public	float	GetCurAniTime()
